@@ -42,9 +42,9 @@ namespace Framing
                     {
                         // The low seven bits hold the sequence (0-127) and the high bit marks the
                         // final frame. For example, 0x83 gives Sequence 3 and IsLast true.
-                        byte lastAlreadyRedByte = reader.ReadByte();
-                        Sequence = lastAlreadyRedByte & 0x7f;
-                        IsLast = (lastAlreadyRedByte & 0x80) > 0;
+                        byte sequenceByte = reader.ReadByte();
+                        Sequence = sequenceByte & 0x7f;
+                        IsLast = (sequenceByte & 0x80) > 0;
                         // For example, ContentLength 20 and Version 3 give 13 payload bytes. A
                         // negative length throws here before any read. ReadBytes returns fewer
                         // bytes if the buffer ends first.
