@@ -19,8 +19,7 @@ namespace Sharp7
                 if (lines.Length >= 1)
                 {
                     List<SymbolTableRecord> rows = GetSymbolTable(lines);
-                    List<ForceJob> forceringen = AddSymbolToForces(actualForces, rows);
-                    return forceringen;
+                    return AddSymbolToForces(actualForces, rows);
                 }
             }
             return NoSymbol(actualForces);
@@ -38,23 +37,21 @@ namespace Sharp7
                 var Item = symbolTable
                     .Where(s => s.Address == force.FullAdress).FirstOrDefault();
 
-                ForceJob row = new ForceJob();
                 // The returned list holds the caller's own ForceJob objects, so their Symbol and
                 // Comment are changed in place.
-                row = force;
 
                 //Add comment if match
                 if (Item != null)
                 {
-                    row.Symbol = Item.Symbol;
-                    row.Comment = Item.Comment;
+                    force.Symbol = Item.Symbol;
+                    force.Comment = Item.Comment;
                 }
                 else
                 {
-                    row.Symbol = "No symbol";
-                    row.Comment = "No symbol";
+                    force.Symbol = "No symbol";
+                    force.Comment = "No symbol";
                 }
-                lijst.Add(row);
+                lijst.Add(force);
             }
             return lijst;
 
@@ -67,11 +64,10 @@ namespace Sharp7
             foreach (string line in lines)
             {
                 SymbolTableRecord record = new SymbolTableRecord();
-                string[] columns = new string[10];
                 // Every line, blank ones included, needs at least four tab-separated columns: 1 is
                 // the address, 2 the symbol and 3 the comment. Column 0 is ignored. A shorter line
                 // throws IndexOutOfRangeException.
-                columns = line.Split('\t');
+                string[] columns = line.Split('\t');
                 record.Address = columns[1];
                 record.Symbol = columns[2];
                 record.Comment = columns[3];
@@ -84,21 +80,19 @@ namespace Sharp7
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string[] ReadSymbols(string filepath)
         {
-            string[] lines = File.ReadAllLines(filepath);
-            return lines;
+            return File.ReadAllLines(filepath);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<ForceJob> NoSymbol(List<ForceJob> actualForces)
         {
             // This changes and returns the caller's list itself, not a copy.
-            List<ForceJob> lijst = actualForces;
-            foreach (var forc in lijst)
+            foreach (var forc in actualForces)
             {
                 forc.Comment = "No symbol";
                 forc.Symbol = "No symbol";
             }
-            return lijst;
+            return actualForces;
         }
     }
 }
