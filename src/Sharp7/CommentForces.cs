@@ -34,17 +34,17 @@ namespace Sharp7
             foreach (ForceJob force in forceringen)
             {
                 //get records
-                var Item = symbolTable
+                var match = symbolTable
                     .Where(s => s.Address == force.FullAdress).FirstOrDefault();
 
                 // The returned list holds the caller's own ForceJob objects, so their Symbol and
                 // Comment are changed in place.
 
                 //Add comment if match
-                if (Item != null)
+                if (match != null)
                 {
-                    force.Symbol = Item.Symbol;
-                    force.Comment = Item.Comment;
+                    force.Symbol = match.Symbol;
+                    force.Comment = match.Comment;
                 }
                 else
                 {
